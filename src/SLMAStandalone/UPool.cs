@@ -58,6 +58,8 @@ namespace SLMAStandalone
         {
             if (dic.ContainsKey(name))
             {
+                foreach (string list in new[] { "CombatMoves", "CharacterProps", "UnitBases", "Weapons", "Projectiles" })
+                    (LandfallUnitDatabase.GetDatabase().GetField<LandfallUnitDatabase>(list) as List<GameObject>).Remove(dic[name]);
                 UnityEngine.Object.Destroy(dic[name]);
                 dic.Remove(name);
             }

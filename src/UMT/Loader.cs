@@ -180,10 +180,7 @@ namespace UMT
 
         public static void SetEffects(GameObject effect)
         {
-            // This is an assignment, not a comparison, so the test is true for every sound-effect
-            // object while the pool entry exists, and the one pool object gets changed once for
-            // each object found.
-            if (effect = SLMAStandalone.UPool.MyPool.GetObject("Custom Effect")) effect.GetComponentInChildren<DodgeMove>().moves[0].forceDirection = CombatMoveDataInstance.ForceDirection.Down;
+            if (effect == SLMAStandalone.UPool.MyPool.GetObject("Custom Effect")) effect.GetComponentInChildren<DodgeMove>().moves[0].forceDirection = CombatMoveDataInstance.ForceDirection.Down;
         }
 
         public static void SetExplosion(GameObject explosion)

@@ -54,6 +54,10 @@ namespace UMT.Tests
             Assert.Equal("UMT.Tests:Kept", kept.name);
             Assert.Equal(new DatabaseID(7), kept.GetComponent<ProjectileEntity>().Entity.GUID);
             Assert.Throws<ArgumentException>(() => pool.AddObject("Kept", bullet));
+            List<GameObject> projectiles = LandfallUnitDatabase.GetDatabase().GetField("Projectiles") as List<GameObject>;
+            Assert.Contains(kept, projectiles);
+            pool.RemoveObject("Kept");
+            Assert.DoesNotContain(kept, projectiles);
 
             GameObject moved = new GameObject("Moved");
             Assert.Same(moved, pool.AddObject("Moved", moved, false));
