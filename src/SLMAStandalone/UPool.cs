@@ -11,7 +11,7 @@ namespace SLMAStandalone
 {
     public class UPool
     {
-        private UnityEngine.GameObject daddy;
+        private UnityEngine.GameObject pooler;
 
         /// <summary>
         /// There is one pool for each calling assembly, so mods sharing this core keep separate
@@ -35,8 +35,7 @@ namespace SLMAStandalone
         {
             get
             {
-                GameObject gameObject = daddy;
-                return gameObject;
+                return pooler;
             }
         }
 
@@ -49,9 +48,9 @@ namespace SLMAStandalone
         /// </summary>
         private UPool()
         {
-            daddy = new UnityEngine.GameObject();
-            daddy.hideFlags = HideFlags.HideAndDontSave;
-            daddy.SetActive(false);
+            pooler = new UnityEngine.GameObject();
+            pooler.hideFlags = HideFlags.HideAndDontSave;
+            pooler.SetActive(false);
         }
 
         public void RemoveObject(string name)
@@ -86,9 +85,9 @@ namespace SLMAStandalone
             if (obj != null)
             {
                 if (makeCopy)
-                    gameObject = UnityEngine.Object.Instantiate<GameObject>(obj, daddy.transform);
+                    gameObject = UnityEngine.Object.Instantiate<GameObject>(obj, pooler.transform);
                 else
-                    gameObject.transform.SetParent(daddy.transform);
+                    gameObject.transform.SetParent(pooler.transform);
                 IDatabaseEntity component = gameObject.GetComponentInChildren<IDatabaseEntity>();
                 gameObject.transform.SetHideFlagsChildren(hideFlags);
                 // Prefixing with the assembly name keeps object names from clashing across mods,
