@@ -25,9 +25,9 @@ namespace UMT
             Debug.Log("Mod by " + UManager.mod_author);
             Debug.Log("Using Standalone SLMACore");
             
-            GameObject gameObject = new GameObject(UManager.mod_name);
-            UnityEngine.Object.DontDestroyOnLoad(gameObject);
-            gameObject.AddComponent<Main>();
+            GameObject holder = new GameObject(UManager.mod_name);
+            UnityEngine.Object.DontDestroyOnLoad(holder);
+            holder.AddComponent<Main>();
         }
     }
 
@@ -66,8 +66,7 @@ namespace UMT
 
             // Blueprints are handled after the object pass, so the pool copies they point at have
             // already been retuned.
-            UnitBlueprint[] array2 = Resources.FindObjectsOfTypeAll<UnitBlueprint>();
-            foreach (UnitBlueprint unitBlueprint in array2)
+            foreach (UnitBlueprint unitBlueprint in Resources.FindObjectsOfTypeAll<UnitBlueprint>())
             {
                 UManager.SetBlueprint(unitBlueprint, database);
             }
@@ -155,7 +154,7 @@ namespace UMT
                 unit.UnitBase = SLMAStandalone.UPool.MyPool.GetObject("Custom Unit Base");
                 unit.m_props = new GameObject[]{ SLMAStandalone.UPool.MyPool.GetObject("Custom Clothing") };
                 unit.objectsToSpawnAsChildren = new GameObject[] { SLMAStandalone.UPool.MyPool.GetObject("Custom Ability") };
-                unit.Entity.SpriteIcon = (GLoader.GDic["sprites"]["Enrage1"] as Sprite);
+                unit.Entity.SpriteIcon = GLoader.GDic["sprites"]["Enrage1"] as Sprite;
             }
 
             if (unit.Entity.Name == "Unit Name 2")
@@ -200,11 +199,11 @@ namespace UMT
             {
                 // The eye is copied into the pool under its own key, and that copy then becomes
                 // the eye prefab of the base.
-                GameObject gameObject = SLMAStandalone.UPool.MyPool.AddObject("Custom Eye", unit.GetComponentInChildren<EyeSpawner>().eyeObject, true, HideFlags.DontSave);
-                gameObject.GetComponentsInChildren<MeshRenderer>()[0].material = GLoader.GDic["materials"]["Glow_Neon_Green_203096"] as Material;
-                gameObject.GetComponentsInChildren<MeshRenderer>()[1].enabled = false;
+                GameObject eye = SLMAStandalone.UPool.MyPool.AddObject("Custom Eye", unit.GetComponentInChildren<EyeSpawner>().eyeObject, true, HideFlags.DontSave);
+                eye.GetComponentsInChildren<MeshRenderer>()[0].material = GLoader.GDic["materials"]["Glow_Neon_Green_203096"] as Material;
+                eye.GetComponentsInChildren<MeshRenderer>()[1].enabled = false;
                 unit.GetComponentInChildren<EyeSpawner>().randomizeEyes = false;
-                unit.GetComponentInChildren<EyeSpawner>().eyeObject = gameObject;
+                unit.GetComponentInChildren<EyeSpawner>().eyeObject = eye;
                 // Turning off size randomizing, like turning off eye randomizing above, keeps
                 // every instance looking the same.
                 unit.GetComponentInChildren<RigidbodyHolder>().randomizeRigidbodySizes = false;
@@ -233,7 +232,7 @@ namespace UMT
                 range.ObjectToSpawn = SLMAStandalone.UPool.MyPool.GetObject("Custom Projectile");
                 // This reads GTool's dictionary by the unit's display name, unlike the GLoader
                 // lookups used elsewhere.
-                range.unitToSpawn = (GTool.GDic["Unit Name 2"] as UnitBlueprint);
+                range.unitToSpawn = GTool.GDic["Unit Name 2"] as UnitBlueprint;
                 range.internalCooldown = 1.5f;
             }
         }
@@ -271,14 +270,14 @@ namespace UMT
 
                 // One shared material copy is used for every slot, and the count of slots on each
                 // renderer is kept.
-                Material m_clothm = new Material(GLoader.GDic["materials"]["M_Western_black002"] as Material);
-                m_clothm.color = new Color(0.12f, 0.1f, 0.12f);
+                Material clothMaterial = new Material(GLoader.GDic["materials"]["M_Western_black002"] as Material);
+                clothMaterial.color = new Color(0.12f, 0.1f, 0.12f);
                 foreach (Renderer r in cloth.GetComponentsInChildren<Renderer>())
                 {
                     List<Material> mlist = new List<Material>();
                     foreach (Material m in r.materials)
                     {
-                        mlist.Add(m_clothm);
+                        mlist.Add(clothMaterial);
                     }
                     r.materials = mlist.ToArray();
                 }
