@@ -70,8 +70,7 @@ namespace SLMAStandalone
         /// </summary>
         public static T DeepCopyOf<T>(this T self, T from) where T : class
         {
-            FieldInfo[] array1 = typeof(T).GetFields((BindingFlags)(-1));
-            foreach (var item in array1)
+            foreach (var item in typeof(T).GetFields((BindingFlags)(-1)))
             {
                 try
                 {
@@ -82,8 +81,7 @@ namespace SLMAStandalone
                     Debug.Log("[UModLoader] Couldn't DeepCopy a field... :(");
                 }
             }
-            PropertyInfo[] array2 = typeof(T).GetProperties((BindingFlags)(-1));
-            foreach (var item in array2)
+            foreach (var item in typeof(T).GetProperties((BindingFlags)(-1)))
             {
                 if (item.CanWrite && item.CanRead)
                 {
@@ -100,7 +98,7 @@ namespace SLMAStandalone
             return self;
         }
 
-        // Passing a field's NAME as string, and setting the new value for THIS through the FromField given value
+        // Passing a field's NAME as string, and setting the new value for THIS through the value of the same field on from
         public static T CopyField<T>(this T self, string name, T from) where T : class
         {
             FieldInfo fieldInfo = typeof(T).GetField(name, (BindingFlags)(-1));
@@ -158,18 +156,17 @@ namespace SLMAStandalone
         {
             if (dic.ContainsKey(containsString))
                 return dic[containsString];
-            int i = 0;
-            T val;
-            val = default;
+            int matches = 0;
+            T val = default;
             foreach (KeyValuePair<string, T> keyValuePair in dic)
                 if(keyValuePair.Key.Contains(containsString))
                 {
                     val = keyValuePair.Value;
-                    i++;
+                    matches++;
                 }
-            if (i > 1)
+            if (matches > 1)
                 Debug.Log("[UModLoader] Found more than one result in Dictionary.GetVal() : returning the last found.");
-            if (i == 0)
+            if (matches == 0)
                 Debug.Log("[UModLoader] Didn't find any key in Dictionary.GetVal() containing : " + containsString);
             return val;
         }
