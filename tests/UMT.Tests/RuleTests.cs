@@ -8,7 +8,7 @@ using Xunit;
 
 namespace UMT.Tests
 {
-    /// <summary>The rules that the jobs rest on.</summary>
+    /// <summary>The rules that the features rest on.</summary>
     public class RuleTests
     {
         private static GameObject UnitAt(Team team, Vector3 position)

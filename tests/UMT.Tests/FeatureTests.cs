@@ -9,8 +9,8 @@ using Xunit;
 
 namespace UMT.Tests
 {
-    /// <summary>One test for each job, through the mod's own load.</summary>
-    public class JobTests
+    /// <summary>One test for each feature, through the mod's own load.</summary>
+    public class FeatureTests
     {
         private static LandfallUnitDatabase Db => LandfallUnitDatabase.GetDatabase();
 
