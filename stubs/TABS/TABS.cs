@@ -93,7 +93,7 @@ namespace Landfall.TABS
             Prefab("Eye White", null, typeof(MeshRenderer)).transform.SetParent(eye.transform);
             Prefab("Humanoid", UnitBases, typeof(Unit), typeof(EyeSpawner), typeof(RigidbodyHolder)).GetComponent<EyeSpawner>().eyeObject = eye;
 
-            Material black = new Material((Material)null) { name = "M_Western_black002" };
+            Material black = new Material(null) { name = "M_Western_black002" };
             GameObject scarf = Prefab("Ancient_Scarf001", CharacterProps, typeof(PropItem), typeof(TeamColor), typeof(MeshRenderer));
             scarf.GetComponent<Renderer>().materials = new[] { black, black };
             GameObject cloth = Prefab("Cloth", null, typeof(TeamColor), typeof(SkinnedMeshRenderer));
@@ -105,7 +105,7 @@ namespace Landfall.TABS
             effect.GetComponent<DodgeMove>().moves = new[] { new CombatMoveDataInstance() };
             Prefab("E_Explosion_Timeninja_Chesteye", null, typeof(Explosion));
 
-            new Material((Material)null) { name = "Glow_Neon_Green_203096" };
+            new Material(null) { name = "Glow_Neon_Green_203096" };
             Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f)).name = "Enrage1";
             UnitBlueprint chieftain = CreateInstance<UnitBlueprint>();
             chieftain.name = chieftain.Entity.Name = "UNIT_TRIBAL_CHIEFTAIN";
