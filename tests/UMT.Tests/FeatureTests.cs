@@ -150,9 +150,9 @@ namespace UMT.Tests
         [Fact]
         public void CustomEffectDodgesDown()
         {
-            Assert.Equal(CombatMoveDataInstance.ForceDirection.Down, Mod.Pooled("Custom Effect").GetComponent<DodgeMove>().moves[0].forceDirection);
-            Assert.NotEqual(CombatMoveDataInstance.ForceDirection.Down, Mod.Stock("effects", "E_Ghostscream_Effect").GetComponent<DodgeMove>().moves[0].forceDirection);
             CombatMoveDataInstance move = Mod.Pooled("Custom Effect").GetComponent<DodgeMove>().moves[0];
+            Assert.Equal(CombatMoveDataInstance.ForceDirection.Down, move.forceDirection);
+            Assert.NotEqual(CombatMoveDataInstance.ForceDirection.Down, Mod.Stock("effects", "E_Ghostscream_Effect").GetComponent<DodgeMove>().moves[0].forceDirection);
             move.forceDirection = CombatMoveDataInstance.ForceDirection.Up;
             UManager.SetEffects(Mod.Stock("effects", "E_Ghostscream_Effect"));
             Assert.Equal(CombatMoveDataInstance.ForceDirection.Up, move.forceDirection);
